@@ -11,7 +11,8 @@ using KNmPaincBD.ServiceReference;
 
 namespace KNmPaincWCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono sólo envía al cliente el mensaje de una FaultException con IncludeExceptionDetailInFaults.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorKactus : IKNmPaincWCF
     {
         // Una sola tabla para todas las sesiones: proveedor -> último paquete, y sus parámetros.
