@@ -42,7 +42,7 @@ namespace KNmPaincBD.Tests
         }
 
         [Fact]
-        public void Set_Appserver_conecta_con_el_servicio_nombrado()
+        public void Set_Appserver_conecta_con_el_servidor_de_la_direccion_dada()
         {
             using (KNmPainc kactus = new KNmPainc())
             {
