@@ -220,8 +220,11 @@ namespace KNmPaincBD.Tests
                     Assert.NotNull(llamada());
                 }
                 Assert.Equal(2, registros);
+
+                host.Close();
+                Assert.Equal(1, kactus.ProgramLogin(new object[] { "admin", "clave" }, out datos, out error));
+                Assert.NotEqual("", error);
             }
-            host.Close();
         }
     }
 }
