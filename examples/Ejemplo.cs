@@ -1,4 +1,3 @@
-// Ejemplo.cs
 // La parte del cliente COM: crea KNmPaincBD.KNmPainc, se conecta, inicia sesión y hace unas llamadas.
 // Argumentos: [host:puerto] [servicio] [usuario] [clave]
 

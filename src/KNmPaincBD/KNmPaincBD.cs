@@ -1,5 +1,3 @@
-// KNmPaincBD.cs
-
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;

@@ -1,5 +1,3 @@
-// ServiceWrapper.cs
-
 using System.ServiceModel;
 
 namespace KactusDiscovery

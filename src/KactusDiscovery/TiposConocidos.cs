@@ -1,5 +1,3 @@
-// TiposConocidos.cs
-
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-// ServidorKactus.cs
 // Stand-in for the Kactus application server: the WCF service behind IKNmPaincWCF, hosted on
 // net.tcp. Every answer is computed from what it was sent or has stored.
 

@@ -1,4 +1,3 @@
-// IAppServer.cs
 // Stand-in for the IAppServer interface of the MIDAS type library (midas.dll), which no
 // registry serves: only the members that KNmPainc implements, with its signatures.
 

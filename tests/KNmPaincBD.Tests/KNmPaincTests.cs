@@ -1,5 +1,4 @@
-// KNmPaincTests.cs
-// Cada trabajo de KNmPainc llamado como lo hace el cliente COM, contra el servidor de stubs/KNmPaincWCF.
+// Cada llamada de KNmPainc hecha como lo hace el cliente COM, contra el servidor de stubs/KNmPaincWCF.
 
 using System;
 using System.IO;
