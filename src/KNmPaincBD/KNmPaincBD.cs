@@ -321,9 +321,8 @@ namespace KNmPaincBD
             {
                 int Result;
                 g_data_in = p_data_in;
-                Object[] Datos = (object[])p_data_in;
                 Object[] arrDataOut;
-                Result = com.ProgramLogin(Datos, out arrDataOut, out p_txtError);
+                Result = com.ProgramLogin((object[])p_data_in, out arrDataOut, out p_txtError);
                 p_data_out = arrDataOut;
                 return Result;
             }
@@ -401,9 +400,8 @@ namespace KNmPaincBD
         {
             try
             {
-                Object[] pArrPrograma1 = (object[])pArrPrograma;
                 Object[] arrDataOut;
-                com.BuscarPathProgramaArreglo(pArrPrograma1, pStParams, pStTipUsua, pStCodUsua, out arrDataOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrDataOut);
                 pDataOUT = arrDataOut;
             }
             catch (FaultException e)
@@ -428,9 +426,7 @@ namespace KNmPaincBD
         {
             try
             {
-                object[] arrDataIn = (object[])pDataIN;
-                int Result = com.GenerarRMT(arrDataIn);
-                return Result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -454,8 +450,7 @@ namespace KNmPaincBD
         {
             try
             {
-                object[] arrDataIn = (object[])pDataIN;
-                com.AsignaEmpresa(arrDataIn);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -479,9 +474,8 @@ namespace KNmPaincBD
         {
             try
             {
-                object[] arrDataIn = (object[])pDataIN;
                 object[] arrDataOut;
-                int Result = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+                int Result = com.EjecutarSQL((object[])pDataIN, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return Result;
             }
@@ -492,18 +486,16 @@ namespace KNmPaincBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                object[] arrDataIn = (object[])pDataIN;
                 object[] arrDataOut;
-                int Result = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+                int Result = com.EjecutarSQL((object[])pDataIN, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return Result;
             }
             catch (TimeoutException )
             {
                 this.InicializaServer();
-                object[] arrDataIn = (object[])pDataIN;
                 object[] arrDataOut;
-                int Result = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+                int Result = com.EjecutarSQL((object[])pDataIN, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return Result;
             }
